@@ -147,8 +147,6 @@ namespace AcolyteZiggy
             // found by name below.
             Renderer[] renderers = mdl.GetComponentsInChildren<Renderer>(true);
 
-            Light[] lights = mdl.GetComponentsInChildren<Light>(true);
-
             List<string> skinnedRendererPaths = new List<string>();
 
             // Only skinned renderers are collected, because only they have bones. The list is
@@ -437,7 +435,6 @@ namespace AcolyteZiggy
 		private static SkinDef CreateAcolyteBodyAcolyteZiggy_DefLobbySkin(GameObject mdl, ModelSkinController skinController)
 		{
 			Renderer[] renderers = mdl.GetComponentsInChildren<Renderer>(true);
-			Light[] lights = mdl.GetComponentsInChildren<Light>(true);
 			List<string> skinnedRendererPaths = new List<string>();
 			foreach (Renderer renderer in renderers)
 			{
@@ -806,8 +803,6 @@ namespace AcolyteZiggy
 
             Renderer[] renderers = mdl.GetComponentsInChildren<Renderer>(true);
 
-            Light[] lights = mdl.GetComponentsInChildren<Light>(true);
-
             List<string> skinnedRendererPaths = new List<string>();
 
             foreach (Renderer renderer in renderers)
@@ -1060,7 +1055,6 @@ namespace AcolyteZiggy
 		private static SkinDef CreateAcolyteBodyAcolyteZiggyUnderpant_DefLobbySkin(GameObject mdl, ModelSkinController skinController)
 		{
 			Renderer[] renderers = mdl.GetComponentsInChildren<Renderer>(true);
-			Light[] lights = mdl.GetComponentsInChildren<Light>(true);
 			List<string> skinnedRendererPaths = new List<string>();
 			foreach (Renderer renderer in renderers)
 			{

@@ -290,10 +290,6 @@ namespace UnityEngine
         public Mesh sharedMesh;
     }
 
-    public class Light : Behaviour
-    {
-    }
-
     public class ScriptableObject : Object
     {
         public static T CreateInstance<T>() where T : ScriptableObject, new()
